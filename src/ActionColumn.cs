@@ -73,6 +73,11 @@ namespace RentaVan.Web.Controls
 
     public class ActionColumn : DataControlField
     {
+        public ActionColumn()
+        {
+            Actions = new List<Action>();
+        }
+
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public List<Action> Actions { get; set; }
