@@ -500,7 +500,12 @@ namespace RentaVan.Web.Controls
                 }
                 Controls.Add(table);
             }                        
-            base.Render(writer);
+            // GridView.Render may write only its own table (Mono's does), so the hierarchy is
+            // prepared once here and every child, menus and table alike, is written in order.
+            PrepareControlHierarchy();
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+            RenderChildren(writer);
+            writer.RenderEndTag();
         }
 
 
