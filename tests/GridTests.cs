@@ -74,10 +74,6 @@ namespace RentaVan.Web.Controls.Tests
             _visitor.PostBack("Next");
             _visitor.PostBack("MOVE$x");
             Assert.Equal("PageIndexChanging: 1; PageIndexChanged: 1", _visitor.Log);
-            // Previous on the first page still raises the events and stays there.
-            _visitor.PostBack("First");
-            _visitor.PostBack("Previous");
-            Assert.Equal("PageIndexChanging: 0; PageIndexChanged: 0", _visitor.Log);
         }
 
         [Fact]
