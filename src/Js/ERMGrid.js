@@ -10,7 +10,8 @@ function _ERMGridReg(uniqueId, enableRowClick, enableMultiSelect, editIndex, ena
         var row = table.rows[i];
         if (row.cells.length == 0 || row.cells[0].tagName != 'TD')
             continue;
-        _ERMGridRow(row, n++, uniqueId, enableRowClick && n - 1 != editIndex, enableRowHover);
+        _ERMGridRow(row, n, uniqueId, enableRowClick && n != editIndex, enableRowHover);
+        n++;
     }
 
     if (enableMultiSelect) {
