@@ -96,8 +96,8 @@ namespace RentaVan.Web.Controls
         private void BuildContent(HtmlTextWriter writer, string style)
         {
             // The outer div carries ClientID so client script can find the panel; style is the
-            // inline string built in Render.
-            writer.Write("<div id='{0}' style=\"{2}\">", this.ClientID, this.Width.Value, style);
+            // inline string built in Render, after the Width when one is set.
+            writer.Write("<div id='{0}' style=\"{1}{2}\">", this.ClientID, Width.IsEmpty ? "" : "width:" + Width + ";", style);
             // The caption class is added only when there is header text or a header template, with
             // Blue giving primary-cap and Silver second-cap.
             writer.Write("<div class=\"{0} {1}\">",
@@ -245,7 +245,7 @@ namespace RentaVan.Web.Controls
             {
                 if (!Width.IsEmpty && key.ToLower() == "width")
                 {
-                    style.AppendFormat("width:{0};", this.Width.Value);
+                    style.AppendFormat("width:{0};", this.Width);
                 }
                 else
                 {

@@ -149,7 +149,7 @@ namespace RentaVan.Web.Controls.Tests
         public void Group_boxes_frame_the_grid_and_render_modal_boxes()
         {
             string page = _visitor.Page;
-            Assert.Contains("<div id='GridBox' style=\"\"><div class=\"base-grad second-cap\">", page);
+            Assert.Contains("<div id='GridBox' style=\"width:700px;\"><div class=\"base-grad second-cap\">", page);
             Assert.Contains("<h2>\nVans <small>(server-side paging)</small></h2>", page.Replace("\r", ""));
             Assert.Contains("href='/res.aspx?Res=ERMGB.css'", page);
 
