@@ -106,7 +106,7 @@
             <ContentTemplate>
                 <erm:ERMGrid ID="Grid" runat="server" AutoGenerateColumns="false" DataKeyNames="Id" PageSize="10"
                     GridStyle="SkyBlue" ShowRecordIndex="true" EnableMultiSelect="true" EnableRowClick="true"
-                    EnableRowHover="true" DeleteConfirmMessage="Delete the selected vans?" Width="680px"
+                    EnableRowHover="true" DeleteConfirmMessage="Delete the selected vans? This can't be undone." Width="680px"
                     OnAddNew="Grid_AddNew" OnRefresh="Grid_Refresh" OnDelete="Grid_Delete"
                     OnPageIndexChanging="Grid_PageIndexChanging" OnPageIndexChanged="Grid_PageIndexChanged"
                     OnRowClick="Grid_RowClick" OnActionClick="Grid_ActionClick">
@@ -117,7 +117,7 @@
                         <erm:ActionColumn HeaderText="Actions">
                             <Actions>
                                 <erm:Action Name="Edit" Text="Edit" ImageUrl="res.aspx?Res=icon_add.png" ToolTip="Edit this van" Width="60" />
-                                <erm:Action Name="Remove" Text="Remove" ConfirmMessage="Remove this van?" OnClientClick="window.lastAction = 'Remove';" />
+                                <erm:Action Name="Remove" Text="Remove" ConfirmMessage="Remove this van's record?" OnClientClick="window.lastAction = 'Remove';" />
                             </Actions>
                         </erm:ActionColumn>
                     </Columns>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI;
@@ -154,8 +155,8 @@ namespace RentaVan.Web.Controls
                     {
                         if (!action.Width.IsEmpty)
                         {
-                            // A Width of 80 gives "80px".
-                            action._Table.Width = action.Width.Value + "px";
+                            // A Width of 80 gives "80px", and 50% stays "50%".
+                            action._Table.Width = action.Width.ToString();
                         }
 
                         action._CellText.InnerText = action.Text;
@@ -187,10 +188,10 @@ namespace RentaVan.Web.Controls
                                 string.Format("{4} {5} _ERMGridAction(event, '{0}', '{1}${2}${3}');"
                                                 , Control.UniqueID
                                                 , "ACT"
-                                                , action.Name
+                                                , HttpUtility.JavaScriptStringEncode(action.Name)
                                                 , e.Row.RowIndex
                                                 , action.OnClientClick
-                                                , (action.ConfirmMessage == null || action.ConfirmMessage.Length == 0 ? "" : string.Format("if(confirm('{0}'))", action.ConfirmMessage))));
+                                                , (action.ConfirmMessage == null || action.ConfirmMessage.Length == 0 ? "" : string.Format("if(confirm('{0}'))", HttpUtility.JavaScriptStringEncode(action.ConfirmMessage)))));
                             
                         }
                     }

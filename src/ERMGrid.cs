@@ -613,7 +613,7 @@ namespace RentaVan.Web.Controls
                 if (toolTip.ToUpper() == "DELETE")
                 {
                     fn = "_ERMGridDelete";
-                    cell.Attributes.Add("onclick", string.Format("{0}('{1}', '{2}','{3}');", fn, UniqueID, toolTip, DeleteConfirmMessage ?? "Are you sure to delete?"));
+                    cell.Attributes.Add("onclick", string.Format("{0}('{1}', '{2}','{3}');", fn, UniqueID, toolTip, HttpUtility.JavaScriptStringEncode(DeleteConfirmMessage ?? "Are you sure to delete?")));
                 }
                 else
                     cell.Attributes.Add("onclick", string.Format("{0}('{1}', '{2}');", fn, UniqueID, toolTip));

@@ -88,7 +88,7 @@ namespace RentaVan.Web.Controls.Tests
         {
             Find("#Grid tr:nth-child(2) table.GPAction td:nth-child(3) table").Click();
             var alert = Alert();
-            Assert.Equal("Remove this van?", alert.Text);
+            Assert.Equal("Remove this van's record?", alert.Text);
             alert.Dismiss();
             // The action's own client script ran, and the cancelled click did not click the row.
             Thread.Sleep(1000);
@@ -127,7 +127,7 @@ namespace RentaVan.Web.Controls.Tests
             Find("input[name='Grid_chk1']").Click();
             Find("td[title=Delete]").Click();
             var alert = Alert();
-            Assert.Equal("Delete the selected vans?", alert.Text);
+            Assert.Equal("Delete the selected vans? This can't be undone.", alert.Text);
             alert.Dismiss();
             Thread.Sleep(1000);
             Assert.Equal("", Find("#Log").Text);

@@ -37,7 +37,7 @@ namespace RentaVan.Web.Controls.Tests
             Assert.Contains("id=\"Grid_txt0\"", page);
             Assert.Contains("id=\"Grid_txt1\"", page);
             Assert.Contains("value=\"1/3\"", page);
-            Assert.Contains("_ERMGridDelete(&#39;Grid&#39;, &#39;Delete&#39;,&#39;Delete the selected vans?&#39;);", page);
+            Assert.Contains("_ERMGridDelete(&#39;Grid&#39;, &#39;Delete&#39;,&#39;Delete the selected vans? This can\\u0027t be undone.&#39;);", page);
             Assert.True(Enabled(page, "Refresh") && Enabled(page, "Add") && Enabled(page, "Next") && Enabled(page, "Last"));
             // Nowhere to go back to from the first page.
             Assert.False(Enabled(page, "First") || Enabled(page, "Previous"));
@@ -137,7 +137,7 @@ namespace RentaVan.Web.Controls.Tests
         {
             string page = _visitor.Page;
             Assert.Contains("<table width=\"60px\" title=\"Edit this van\" onclick=\"  _ERMGridAction(event, &#39;Grid&#39;, &#39;ACT$Edit$3&#39;);\"><tr><td><img src=\"res.aspx?Res=icon_add.png\" /></td><td>Edit</td>", page);
-            Assert.Contains("onclick=\"window.lastAction = &#39;Remove&#39;; if(confirm(&#39;Remove this van?&#39;)) _ERMGridAction(event, &#39;Grid&#39;, &#39;ACT$Remove$3&#39;);\"", page);
+            Assert.Contains("onclick=\"window.lastAction = &#39;Remove&#39;; if(confirm(&#39;Remove this van\\u0027s record?&#39;)) _ERMGridAction(event, &#39;Grid&#39;, &#39;ACT$Remove$3&#39;);\"", page);
 
             _visitor.PostBack("ACT$Edit$1");
             Assert.Equal("ActionClick: Edit, row 1, key 2", _visitor.Log);
