@@ -78,6 +78,11 @@
         Log.Text = "RowClick: row " + e.RowIndex + ", key " + (e.Key == null ? "none" : e.Key.Value);
     }
 
+    void Grid_SelectedIndexChanged(object sender, EventArgs e)
+    {
+        Log.Text = "SelectedIndexChanged: row " + Grid.SelectedIndex + ", key " + Grid.SelectedDataKey.Value;
+    }
+
     void Grid_ActionClick(object sender, GridViewActionClickArgs e)
     {
         Log.Text = "ActionClick: " + e.ActionName + ", row " + e.RowIndex + ", key " + (e.Key == null ? "none" : e.Key.Value);
@@ -109,7 +114,7 @@
                     EnableRowHover="true" DeleteConfirmMessage="Delete the selected vans? This can't be undone." Width="680px"
                     OnAddNew="Grid_AddNew" OnRefresh="Grid_Refresh" OnDelete="Grid_Delete"
                     OnPageIndexChanging="Grid_PageIndexChanging" OnPageIndexChanged="Grid_PageIndexChanged"
-                    OnRowClick="Grid_RowClick" OnActionClick="Grid_ActionClick">
+                    OnRowClick="Grid_RowClick" OnActionClick="Grid_ActionClick" OnSelectedIndexChanged="Grid_SelectedIndexChanged">
                     <Menu Position="Both" />
                     <Columns>
                         <asp:BoundField DataField="Id" HeaderText="Id" />
@@ -120,6 +125,7 @@
                                 <erm:Action Name="Remove" Text="Remove" ConfirmMessage="Remove this van's record?" OnClientClick="window.lastAction = 'Remove';" />
                             </Actions>
                         </erm:ActionColumn>
+                        <asp:CommandField ShowSelectButton="true" />
                     </Columns>
                 </erm:ERMGrid>
             </ContentTemplate>

@@ -671,13 +671,13 @@ namespace RentaVan.Web.Controls
 
         /// <summary>
         /// The whole collection is bound, so TotalRecords becomes its count and PageCount becomes
-        /// 1. A null or empty collection leaves TotalRecords at its previous ViewState value.
+        /// 1. A null or empty collection gives TotalRecords 0.
         /// </summary>
         public void DataBind(ICollection dataSource)
         {
+            TotalRecords = Utilities.IsEmptyList(dataSource) ? 0 : dataSource.Count;
             if (!Utilities.IsEmptyList(dataSource))
             {
-                TotalRecords = dataSource.Count;
                 if (PageSize < dataSource.Count)
                     PageSize = dataSource.Count;
             }                
@@ -721,8 +721,9 @@ namespace RentaVan.Web.Controls
         #region IPostBackEventHandler Members
 
         /// <summary>
-        /// Accepted arguments are "CLIC$row", "ACT$name$row", "MOVE$page" (1-based) and the toolbar
-        /// names. The prefixes are case-sensitive, while the toolbar names are not.
+        /// Accepted arguments are "CLIC$row", "ACT$name$row", "MOVE$page" (1-based), the toolbar
+        /// names and GridView's own "command$argument" forms. The prefixes are case-sensitive, while
+        /// the toolbar names are not.
         /// </summary>
         void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
         {
@@ -745,6 +746,11 @@ namespace RentaVan.Web.Controls
                 // OnPageNavigate clamps out-of-range numbers.
                 int pageIndex = int.TryParse(eventArgument.Substring("MOVE$".Length), out pageIndex) ? pageIndex - 1 : PageIndex;
                 OnPageNavigate(pageIndex);
+            }else if (eventArgument.Contains("$"))
+            {
+                // GridView's own commands, such as "Select$2", "Edit$2", "Sort$Name" or
+                // "Page$Next", go to the base handler.
+                base.RaisePostBackEvent(eventArgument);
             }
             
             // This switch runs after the prefix branches too. Prefixed arguments never equal these

@@ -50,7 +50,7 @@ namespace RentaVan.Web.Controls.Tests
             new WebDriverWait(_driver, TimeSpan.FromSeconds(30)).Until(d =>
             {
                 try { return old.Text == null; }
-                catch (StaleElementReferenceException) { return true; }
+                catch (WebDriverException) { return true; }
             });
             return _driver.FindElement(By.Id("Log")).Text;
         }
@@ -65,6 +65,12 @@ namespace RentaVan.Web.Controls.Tests
         public void Clicking_a_row_posts_its_index_and_key()
         {
             Assert.Equal("RowClick: row 2, key 3", PostBack(() => Find("#Grid tr:nth-child(4) td:nth-child(4)").Click()));
+        }
+
+        [Fact]
+        public void Clicking_a_rows_select_link_selects_it_and_does_not_click_the_row()
+        {
+            Assert.Equal("SelectedIndexChanged: row 2, key 3", PostBack(() => Find("#Grid tr:nth-child(4) a").Click()));
         }
 
         [Fact]

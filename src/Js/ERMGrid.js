@@ -44,9 +44,10 @@ function _ERMGridRow(row, n, uniqueId, clickable, hover) {
     if (clickable)
         row.onclick = function (e) {
             e = e || window.event;
-            // A click on an input or inside an action's table is not a row click.
+            // A click on an input, a link (GridView's own command links) or inside an action's
+            // table is not a row click.
             for (var el = e.target || e.srcElement; el && el != row; el = el.parentNode) {
-                if (el.tagName == 'INPUT' || /(^| )GPAction( |$)/.test(el.className))
+                if (el.tagName == 'INPUT' || el.tagName == 'A' || /(^| )GPAction( |$)/.test(el.className))
                     return;
             }
             __doPostBack(uniqueId, 'CLIC$' + n);
