@@ -675,7 +675,7 @@ namespace RentaVan.Web.Controls
         /// </summary>
         public void DataBind(ICollection dataSource)
         {
-            TotalRecords = Utilities.IsEmptyList(dataSource) ? 0 : dataSource.Count;
+            TotalRecords = dataSource == null ? 0 : dataSource.Count;
             if (!Utilities.IsEmptyList(dataSource))
             {
                 if (PageSize < dataSource.Count)

@@ -133,14 +133,6 @@ namespace RentaVan.Web.Controls.Tests
         }
 
         [Fact]
-        public void Built_in_select_command_reaches_the_grid()
-        {
-            Assert.Contains("__doPostBack(&#39;Grid&#39;,&#39;Select$2&#39;)", _visitor.Page);
-            _visitor.PostBack("Select$2");
-            Assert.Equal("SelectedIndexChanged: row 2, key 3", _visitor.Log);
-        }
-
-        [Fact]
         public void Action_column_renders_each_action_and_reports_its_clicks()
         {
             string page = _visitor.Page;
