@@ -226,10 +226,8 @@ namespace RentaVan.Web.Controls
             {
                 OnPageIndexChanging(e);
             }
-            catch (HttpException ex)
-            {            
-                string message=ex.Message;
-
+            catch (HttpException)
+            {
             } 
             // A PageIndexChanging handler can set Cancel to stay on the current page.
             // PageIndexChanged is raised only when the index is actually assigned.
@@ -334,7 +332,7 @@ namespace RentaVan.Web.Controls
                 // insert sequential index cell?
                 if (ShowRecordIndex)
                 {
-                    TableCell cell = isHeader || isFooter ? (TableCell)new TableHeaderCell() : new TableCell();
+                    TableCell cell = isHeader || isFooter ? new TableHeaderCell() : new TableCell();
                     cell.Width = 10;
                     // The number runs across pages. PageIndex 2, PageSize 10 and row 4 give 25.
                     cell.Text = isHeader || isFooter ? "#" : isDataRow ? (PageIndex * PageSize + rowIndex + 1).ToString() : ""; 
@@ -347,7 +345,7 @@ namespace RentaVan.Web.Controls
                 if (EnableMultiSelect)
                 {
                     // insert checkbox cell?
-                    TableCell cell = isHeader || isFooter ? (TableCell)new TableHeaderCell() : new TableCell();
+                    TableCell cell = isHeader || isFooter ? new TableHeaderCell() : new TableCell();
                     row.Cells.AddAt(0, cell);
                     cell.Width = 10;
 
